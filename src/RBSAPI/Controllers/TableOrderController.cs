@@ -177,7 +177,7 @@ namespace RBSApi.Controllers
         public static string GetLogo()
         {
             string output = "";
-            string path = HostingEnvironment.ApplicationPhysicalPath + "\\Assets\\cancel_kot_icon.bmp";
+            string path = Path.Combine(HostingEnvironment.ApplicationPhysicalPath, "Assets", "cancel_kot_icon.bmp");
             if (!File.Exists(path))
             {
                 return null;

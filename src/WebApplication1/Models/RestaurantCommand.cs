@@ -8,7 +8,7 @@ using System.Web;
 
 namespace RBSApi.Models
 {
-    public class RestaurantCommand
+    public partial class RestaurantCommand
     {
       
         public int addItemInTableOrder(OrderLineItem orderlineItem, String UserId)
@@ -158,7 +158,7 @@ namespace RBSApi.Models
                             quantity = quantity,
                             kot_no = KOTNo,
                             special_info = oReader["SpInfo"].ToString(),
-                            table_no = oReader["TransactionNo"].ToString(),
+                            table_no = oReader["TableNo"].ToString(),
                             is_printed = isPrinted,
                             subcategory_no = subcategoryno
                         };
