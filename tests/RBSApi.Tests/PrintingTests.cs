@@ -15,10 +15,11 @@ namespace RBSApi.Tests
             this.api = api;
         }
 
-        private long Printed(string printer)
+        // All that a printer stand-in has received so far.
+        private byte[] Printed(string printer)
         {
-            var file = new FileInfo(Path.Combine(api.Root, "run", "prints", printer + ".bin"));
-            return file.Exists ? file.Length : 0;
+            string file = Path.Combine(api.Root, "run", "prints", printer + ".bin");
+            return File.Exists(file) ? File.ReadAllBytes(file) : new byte[0];
         }
 
         // What a printer stand-in received since it had printed `from` bytes, once `expected` stands in it `times` times.
@@ -28,7 +29,7 @@ namespace RBSApi.Tests
             for (int i = 0; i < 50 && Regex.Matches(text, expected).Count < times; i++)
             {
                 await Task.Delay(100);
-                byte[] bytes = File.ReadAllBytes(Path.Combine(api.Root, "run", "prints", printer + ".bin"));
+                byte[] bytes = Printed(printer);
                 text = Encoding.Latin1.GetString(bytes, (int)from, bytes.Length - (int)from);
             }
             return text;
@@ -40,7 +41,7 @@ namespace RBSApi.Tests
             await api.AddItem("12", 1, "Veg Manchurian", 1, 1);
             await api.AddItem("12", 4, "Butter Naan", 3, 2);
             int kotNo = (int)(await api.Get("Table/nextKOTNoForTable/12"))["responseContent"]["next_kot_no"];
-            long hall = Printed("127.0.0.12"), one = Printed("127.0.0.21"), two = Printed("127.0.0.22");
+            long hall = Printed("127.0.0.12").Length, one = Printed("127.0.0.21").Length, two = Printed("127.0.0.22").Length;
             string query = "TableOrder/getKotItemsForTable/12?kotNo=" + kotNo + "&location_name=AC%20Hall&is_table_used=false&parcel_customer_name=&waiter_name=Anita";
 
             JsonNode printed = await api.Get(query);
@@ -63,7 +64,7 @@ namespace RBSApi.Tests
         public async Task RemoveItemFromTable_PrintsACancelKOTWhenItsKOTWasPrinted()
         {
             int transactionNo = await api.AddItem("1", 4, "Butter Naan", 3, 2);
-            long three = Printed("127.0.0.23");
+            long three = Printed("127.0.0.23").Length;
             JsonNode removed = await api.Get("TableOrder/removeItemFromTable/" + transactionNo + "?table_no=1&location_name=Common%20Hall&is_kot_printed=true");
             Assert.Equal("Item remove from table", (string)removed["responseMessage"]);
             string cancel = await PrintedSince("127.0.0.23", three, "Butter Naan");
