@@ -58,6 +58,12 @@ namespace RBSApi.Tests
 
             JsonNode again = await api.Get(query);
             Assert.Equal("There are no data to print for this kot request", (string)again["responseMessage"]);
+
+            await api.AddItem("12", 2, "Paneer Tikka", 1, 2);
+            hall = Printed("127.0.0.12").Length;
+            JsonNode noWaiter = await api.Get(query.Replace("waiter_name=Anita", "waiter_name="));
+            Assert.Equal("Kot printed successfully", (string)noWaiter["responseMessage"]);
+            Assert.DoesNotContain("Waiter Name", await PrintedSince("127.0.0.12", hall, "Paneer Tikka"));
         }
 
         [Fact]

@@ -31,6 +31,13 @@ namespace RBSApi.Tests
             Assert.Equal("Item Added for table", (string)second["responseMessage"]);
             Assert.Equal(first + 1, (int)second["responseContent"]["transaction_no"]);
             Assert.Equal((int)(await Item("2", first))["kot_no"], (int)second["responseContent"]["next_kot_no"]);
+
+            JsonNode withoutSpecialInfo = await api.Post("TableOrder/addItemInTable", new
+            {
+                table_no = "2", item_no = 4, item_name = "Butter Naan", mrp = 40, quantity = 1, item_total = 40, subcategory_no = 3, parentcategory_no = 2
+            });
+            Assert.Equal("Item Added for table", (string)withoutSpecialInfo["responseMessage"]);
+            Assert.Equal("", (string)(await Item("2", (int)withoutSpecialInfo["responseContent"]["transaction_no"]))["special_info"]);
         }
 
         [Fact]
@@ -73,6 +80,7 @@ namespace RBSApi.Tests
             JsonNode item = await Item("2", transactionNo);
             item["quantity"] = 3;
             item["item_total"] = 300;
+            item.AsObject().Remove("special_info");
             JsonNode changed = await api.Post("TableOrder/changeItemQuantity", item);
             Assert.Equal("Item quantity updated", (string)changed["responseMessage"]);
             Assert.Equal(3, (int)(await Item("2", transactionNo))["quantity"]);

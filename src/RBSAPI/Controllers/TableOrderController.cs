@@ -84,7 +84,7 @@ namespace RBSApi.Controllers
             }
             sb.Append("------------------------\n");
             //Append Waiter Name
-            if (!waiter_name.Equals("") && !waiter_name.Equals(null))
+            if (!String.IsNullOrEmpty(waiter_name))
             {
                 sb.Append(" Waiter Name : ").Append(waiter_name).Append("\n");
                 sb.Append("------------------------\n");

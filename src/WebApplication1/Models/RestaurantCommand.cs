@@ -11,6 +11,9 @@ namespace RBSApi.Models
     public partial class RestaurantCommand
     {
       
+        // Held from reading max()+1 until the row is inserted, so that two requests never take the same number.
+        private static readonly object nextNumberLock = new object();
+
         public int addItemInTableOrder(OrderLineItem orderlineItem, String UserId)
         {
             int transactionNo = 0;
@@ -22,6 +25,7 @@ namespace RBSApi.Models
             try
             {
                 using (SqlConnection myConnection = new SqlConnection(connstring))
+                lock (nextNumberLock)
                 {
                     myConnection.Open();
                     object returnObject = new SqlCommand("select max(transactionno) as max_transactiono from transactiondb", myConnection).ExecuteScalar();
@@ -68,7 +72,7 @@ namespace RBSApi.Models
                     mycommand.Parameters.AddWithValue("@Active", "False");
                     mycommand.Parameters.AddWithValue("@Date", Convert.ToDateTime(DateTime.Now));
                     mycommand.Parameters.AddWithValue("@IsPrinted", "False");
-                    mycommand.Parameters.AddWithValue("@SpInfo", orderlineItem.special_info);
+                    mycommand.Parameters.AddWithValue("@SpInfo", orderlineItem.special_info ?? "");
                     mycommand.Parameters.AddWithValue("@SubcategoryNo", orderlineItem.subcategory_no);
                     mycommand.Parameters.AddWithValue("@ParentCategoryNo", orderlineItem.parentcategory_no);
                     mycommand.Parameters.AddWithValue("@UserId", UserId);
@@ -91,6 +95,7 @@ namespace RBSApi.Models
             try
             {
                 using (SqlConnection myConnection = new SqlConnection(connstring))
+                lock (nextNumberLock)
                 {
                     myConnection.Open();
                     object returnObject = new SqlCommand("select max(CustomerCode) as CustomerCode from CustomerMaster", myConnection).ExecuteScalar();
@@ -210,7 +215,7 @@ namespace RBSApi.Models
                     sqlcommand.CommandType = System.Data.CommandType.Text;
                     sqlcommand.Parameters.AddWithValue("@Quantity", orderlineItem.quantity);
                     sqlcommand.Parameters.AddWithValue("@Total", orderlineItem.item_total);
-                    sqlcommand.Parameters.AddWithValue("@SpInfo", orderlineItem.special_info);
+                    sqlcommand.Parameters.AddWithValue("@SpInfo", orderlineItem.special_info ?? "");
                     sqlcommand.Parameters.AddWithValue("@Active", "False");
                     sqlcommand.Parameters.AddWithValue("@TableNo", orderlineItem.table_no);
                     sqlcommand.Parameters.AddWithValue("@BillBook", billBook);
