@@ -115,7 +115,7 @@ namespace RBSApi.Controllers
 
 
             }
-            sb.Append((char)29).Append("V").Append((char)65).Append((char)0);
+            sb.Append(GS).Append("V").Append((char)65).Append((char)0);
 
             return Encoding.Default.GetBytes(sb.ToString());
         }
@@ -168,7 +168,7 @@ namespace RBSApi.Controllers
             {
                 sb.Append(" ").Append(orderLineItem.quantity).Append("  ").Append(orderLineItem.item_name).Append("\n\n");
             }
-            sb.Append((char)29).Append("V").Append((char)65).Append((char)0);
+            sb.Append(GS).Append("V").Append((char)65).Append((char)0);
 
 
             return Encoding.Default.GetBytes(sb.ToString());
@@ -191,12 +191,12 @@ namespace RBSApi.Controllers
             MemoryStream stream = new MemoryStream();
             BinaryWriter bw = new BinaryWriter(stream);
 
-            bw.Write((char)0x1B);
+            bw.Write(ESC);
             bw.Write('3');
             bw.Write((byte)24);
             while (offset < data.Height)
             {
-                bw.Write((char)0x1B);
+                bw.Write(ESC);
                 bw.Write('*');         // bit-image mode
                 bw.Write((byte)33);    // 24-dot double-density
                 bw.Write(width[0]);  // width low byte
@@ -225,7 +225,7 @@ namespace RBSApi.Controllers
                 bw.Write('\n');
             }
 
-            bw.Write((char)0x1B);
+            bw.Write(ESC);
             bw.Write('3');
             bw.Write((byte)30);
             bw.Flush();
