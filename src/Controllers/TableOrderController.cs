@@ -176,7 +176,6 @@ namespace RBSApi.Controllers
 
         public static string GetLogo()
         {
-            string output = "";
             string path = Path.Combine(HostingEnvironment.ApplicationPhysicalPath, "Assets", "cancel_kot_icon.bmp");
             if (!File.Exists(path))
             {
@@ -230,7 +229,7 @@ namespace RBSApi.Controllers
             bw.Write((byte)30);
             bw.Flush();
             byte[] bytes = stream.ToArray();
-            return output + System.Text.Encoding.Default.GetString(bytes);
+            return System.Text.Encoding.Default.GetString(bytes);
         }
 
         public class BitmapData
@@ -262,7 +261,7 @@ namespace RBSApi.Controllers
                 var threshold = 127;
                 var index = 0;
                 double multiplier = 100;
-                double scale = (double)(multiplier / (double)bitmap.Width);
+                double scale = multiplier / bitmap.Width;
                 int xheight = (int)(bitmap.Height * scale);
                 int xwidth = (int)(bitmap.Width * scale);
                 var dimensions = xwidth * xheight;

@@ -16,8 +16,7 @@ namespace RBSApi.Models
             resJObj.Add("responseContent", data);
 
             var jsonstring = new JavaScriptSerializer().Serialize(resJObj);
-            JObject jObject = JObject.Parse(jsonstring);
-            return jObject;
+            return JObject.Parse(jsonstring);
         }
     }
 }

@@ -70,7 +70,7 @@ namespace RBSApi.Models
                     mycommand.Parameters.AddWithValue("@Quantity", orderlineItem.quantity);
                     mycommand.Parameters.AddWithValue("@Total", orderlineItem.item_total);
                     mycommand.Parameters.AddWithValue("@Active", "False");
-                    mycommand.Parameters.AddWithValue("@Date", Convert.ToDateTime(DateTime.Now));
+                    mycommand.Parameters.AddWithValue("@Date", DateTime.Now);
                     mycommand.Parameters.AddWithValue("@IsPrinted", "False");
                     mycommand.Parameters.AddWithValue("@SpInfo", orderlineItem.special_info ?? "");
                     mycommand.Parameters.AddWithValue("@SubcategoryNo", orderlineItem.subcategory_no);
