@@ -24,9 +24,9 @@ namespace RBSApi.Models
 
                 connection.Open();
 
-                using (SqlDataReader kotDataReader = userCommand.ExecuteReader())
+                using (SqlDataReader userDataReader = userCommand.ExecuteReader())
                 {
-                    while (kotDataReader.Read())
+                    while (userDataReader.Read())
                     {
                         is_user_authenticated = true;
                     }
@@ -40,7 +40,7 @@ namespace RBSApi.Models
 
         public Boolean isUserEnabled(string user_id)
         {
-            bool is_user_authenticated = false;
+            bool is_user_enabled = false;
 
             using (SqlConnection connection = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["insAHMSConnString"].ConnectionString))
             {
@@ -49,17 +49,17 @@ namespace RBSApi.Models
 
                 connection.Open();
 
-                using (SqlDataReader kotDataReader = userCommand.ExecuteReader())
+                using (SqlDataReader userDataReader = userCommand.ExecuteReader())
                 {
-                    while (kotDataReader.Read())
+                    while (userDataReader.Read())
                     {
-                        is_user_authenticated = true;
+                        is_user_enabled = true;
                     }
                     connection.Close();
                 }
 
             }
-            return is_user_authenticated;
+            return is_user_enabled;
 
         }
 
@@ -155,16 +155,16 @@ namespace RBSApi.Models
 
             using (SqlConnection connection = new SqlConnection(ConfigurationManager.ConnectionStrings["insAHMSConnString"].ConnectionString))
             {
-                SqlCommand itemCommand = new SqlCommand(@"Select WaiterMaster.WaiterNo,WaiterMaster.WaiterName From WaiterMaster", connection);
+                SqlCommand waiterCommand = new SqlCommand(@"Select WaiterMaster.WaiterNo,WaiterMaster.WaiterName From WaiterMaster", connection);
 
                 connection.Open();
 
-                using (SqlDataReader itemDataReader = itemCommand.ExecuteReader())
+                using (SqlDataReader waiterDataReader = waiterCommand.ExecuteReader())
                 {
-                    while (itemDataReader.Read())
+                    while (waiterDataReader.Read())
                     {
-                        int waiterno = int.Parse(itemDataReader["WaiterNo"].ToString());
-                        string wname = itemDataReader["WaiterName"].ToString();
+                        int waiterno = int.Parse(waiterDataReader["WaiterNo"].ToString());
+                        string wname = waiterDataReader["WaiterName"].ToString();
                        
 
                         waiterList.Add(new Waiter
@@ -226,9 +226,9 @@ namespace RBSApi.Models
                 {
                     bill_book = Convert.ToInt32(billBookCommandForDefBillNo.ExecuteScalar());
                 }
-                using (SqlCommand kotBookCommandKDefBookNo = new SqlCommand("select KOTBook from kotbookmaster where active= 'true'", connection))
+                using (SqlCommand kotBookCommandForDefKotBook = new SqlCommand("select KOTBook from kotbookmaster where active= 'true'", connection))
                 {
-                    kot_book = Convert.ToInt32(kotBookCommandKDefBookNo.ExecuteScalar());
+                    kot_book = Convert.ToInt32(kotBookCommandForDefKotBook.ExecuteScalar());
                 }
 
                 SqlCommand locateTableCommand = new SqlCommand(@"SELECT DISTINCT(TableNo) as Table_Number,Transactiondb.LocationNo, LocationMaster.LocationName FROM Transactiondb LEFT JOIN LocationMaster ON LocationMaster.LocationNo = Transactiondb.LocationNo WHERE Active = 'False' AND BillBook = " + bill_book+" AND KOTBook = " + kot_book+" ORDER BY TableNo ASC", connection);
@@ -265,9 +265,9 @@ namespace RBSApi.Models
                 {
                     bill_book = Convert.ToInt32(billBookCommandForDefBillNo.ExecuteScalar());
                 }
-                using (SqlCommand kotBookCommandKDefBookNo = new SqlCommand("select KOTBook from kotbookmaster where active= 'true'", connection))
+                using (SqlCommand kotBookCommandForDefKotBook = new SqlCommand("select KOTBook from kotbookmaster where active= 'true'", connection))
                 {
-                    kot_book = Convert.ToInt32(kotBookCommandKDefBookNo.ExecuteScalar());
+                    kot_book = Convert.ToInt32(kotBookCommandForDefKotBook.ExecuteScalar());
                 }
 
                 SqlCommand locateTableCommand = new SqlCommand("SELECT * FROM Transactiondb WHERE TableNo = @TableNo AND Active = 'False' AND BillBook = "+bill_book+" AND KOTBook = "+kot_book+" AND ItemName  IS NOT NULL ORDER BY TableNo ASC", connection);
@@ -321,9 +321,9 @@ namespace RBSApi.Models
                 {
                     bill_book = Convert.ToInt32(billBookCommandForDefBillNo.ExecuteScalar());
                 }
-                using (SqlCommand kotBookCommandKDefBookNo = new SqlCommand("select KOTBook from kotbookmaster where active= 'true'", connection))
+                using (SqlCommand kotBookCommandForDefKotBook = new SqlCommand("select KOTBook from kotbookmaster where active= 'true'", connection))
                 {
-                    kot_book = Convert.ToInt32(kotBookCommandKDefBookNo.ExecuteScalar());
+                    kot_book = Convert.ToInt32(kotBookCommandForDefKotBook.ExecuteScalar());
                 }
                 using (SqlCommand getKotNoByTableNoCommand = new SqlCommand("select KOTNo from transactiondb where BIllBook=" + bill_book + " and KOTBook=" + kot_book + " and TableNo=@TableNo and Active='False'", connection))
                 {
@@ -351,9 +351,9 @@ namespace RBSApi.Models
                 {
                     bill_book = Convert.ToInt32(billBookCommandForDefBillNo.ExecuteScalar());
                 }
-                using (SqlCommand kotBookCommandKDefBookNo = new SqlCommand("select KOTBook from kotbookmaster where active= 'true'", connection))
+                using (SqlCommand kotBookCommandForDefKotBook = new SqlCommand("select KOTBook from kotbookmaster where active= 'true'", connection))
                 {
-                    kot_book = Convert.ToInt32(kotBookCommandKDefBookNo.ExecuteScalar());
+                    kot_book = Convert.ToInt32(kotBookCommandForDefKotBook.ExecuteScalar());
                 }
                 using (SqlCommand getMaxKotNoCommand = new SqlCommand("Select max(KOTNo) as KOTNo from Transactiondb where KOTBook = " + kot_book + " and BillBook = " + bill_book, connection))
                 {
@@ -385,9 +385,9 @@ namespace RBSApi.Models
                 {
                     bill_book = Convert.ToInt32(billBookCommandForDefBillNo.ExecuteScalar());
                 }
-                using (SqlCommand kotBookCommandKDefBookNo = new SqlCommand("select KOTBook from kotbookmaster where active= 'true'", connection))
+                using (SqlCommand kotBookCommandForDefKotBook = new SqlCommand("select KOTBook from kotbookmaster where active= 'true'", connection))
                 {
-                    kot_book = Convert.ToInt32(kotBookCommandKDefBookNo.ExecuteScalar());
+                    kot_book = Convert.ToInt32(kotBookCommandForDefKotBook.ExecuteScalar());
                 }
                 using (SqlCommand itemCommand = new SqlCommand("SELECT * FROM TransactionDb WHERE TableNo =@TableNo  AND KOTNo="+kot_no+" AND BillBook="+bill_book+" AND KOTBook="+kot_book+" AND IsPrinted = 'false' AND ItemName IS NOT NULL ORDER BY ItemNo ASC", connection))
                 {
@@ -521,9 +521,9 @@ namespace RBSApi.Models
                     {
                         bill_book = Convert.ToInt32(billBookCommandForDefBillNo.ExecuteScalar());
                     }
-                    using (SqlCommand kotBookCommandKDefBookNo = new SqlCommand("select KOTBook from kotbookmaster where active= 'true'", connection))
+                    using (SqlCommand kotBookCommandForDefKotBook = new SqlCommand("select KOTBook from kotbookmaster where active= 'true'", connection))
                     {
-                        kot_book = Convert.ToInt32(kotBookCommandKDefBookNo.ExecuteScalar());
+                        kot_book = Convert.ToInt32(kotBookCommandForDefKotBook.ExecuteScalar());
                     }
 
                     // update the transaction items and mark as printed
@@ -564,19 +564,19 @@ namespace RBSApi.Models
             List<SpInfo> spInfoList = new List<SpInfo>();
             using (SqlConnection connection = new SqlConnection(ConfigurationManager.ConnectionStrings["insAHMSConnString"].ConnectionString))
             {
-                SqlCommand itemCommand = new SqlCommand(@"Select id,SpInfo from SpInfoMaster", connection);
+                SqlCommand spInfoCommand = new SqlCommand(@"Select id,SpInfo from SpInfoMaster", connection);
 
                 connection.Open();
 
-                using (SqlDataReader itemDataReader = itemCommand.ExecuteReader())
+                using (SqlDataReader spInfoDataReader = spInfoCommand.ExecuteReader())
                 {
-                    while (itemDataReader.Read())
+                    while (spInfoDataReader.Read())
                     {
-                        int id = int.Parse(itemDataReader["id"].ToString());
+                        int id = int.Parse(spInfoDataReader["id"].ToString());
                         spInfoList.Add(new SpInfo
                         {
                             id = id,
-                            SpecialInfo = itemDataReader["SpInfo"].ToString(),
+                            SpecialInfo = spInfoDataReader["SpInfo"].ToString(),
                         });
                     }
                     connection.Close();
