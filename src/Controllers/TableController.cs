@@ -164,12 +164,12 @@ namespace RBSApi.Controllers
             }
 
             RestaurantCommand restaurantCommand = getRestaurantCommand();
-            bool is_sp_info_added = false;
-            is_sp_info_added = restaurantCommand.updateSpecialInfo(specialInfo);
+            bool is_sp_info_updated = false;
+            is_sp_info_updated = restaurantCommand.updateSpecialInfo(specialInfo);
             Dictionary<string, object> result = new Dictionary<string, object>();
-            result.Add("is_special_info_added", is_sp_info_added);
+            result.Add("is_special_info_added", is_sp_info_updated);
 
-            if (is_sp_info_added)
+            if (is_sp_info_updated)
             {
                 return APIReponse.buildJSONReponse(200, "SpecialInfo item updated", result);
             }
@@ -186,12 +186,12 @@ namespace RBSApi.Controllers
             }
 
             RestaurantCommand restaurantCommand = getRestaurantCommand();
-            bool is_sp_info_added = false;
-            is_sp_info_added = restaurantCommand.deleteSpecialInfo(id);
+            bool is_sp_info_deleted = false;
+            is_sp_info_deleted = restaurantCommand.deleteSpecialInfo(id);
             Dictionary<string, object> result = new Dictionary<string, object>();
-            result.Add("is_spinfo_deleted", is_sp_info_added);
+            result.Add("is_spinfo_deleted", is_sp_info_deleted);
 
-            if (is_sp_info_added)
+            if (is_sp_info_deleted)
             {
                 return APIReponse.buildJSONReponse(200, "SpecialInfo item deleted", result);
             }
